@@ -99,11 +99,12 @@ public static class Host
             var definition = car.DefinitionInfo.Definition;
             Show($"Car inspector: {car.CarType}", b => new CarInspector().PopulateCarPanel(b, car));
             Show($"Company window: {car.CarType}", b => b.AddMileageField(car));
+            var window = new EquipmentWindow();
             Show($"Equipment window: {car.CarType}", b =>
             {
                 if (definition.TractiveEffort > 0)
-                    new EquipmentWindow().BuildTractiveEffortInfo(b, definition);
-                new EquipmentWindow().BuildDetails(b, car.CarType, car.DefinitionInfo.Metadata, definition);
+                    window.BuildTractiveEffortInfo(b, definition);
+                window.BuildDetails(b, car.CarType, car.DefinitionInfo.Metadata, definition);
             });
         }
 
