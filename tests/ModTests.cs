@@ -55,6 +55,7 @@ public class ModTests
         Assert.Contains("Example: positive 12,345,678 € and negative (€12,345,678)", edited);
         Assert.Contains("example: positive 123,456,789, negative -123,456,789", edited);
         Assert.Contains("Example: positive 12,345,678 € and negative (€12,345,678)", Tab(folder));
+        Assert.Contains("example: positive 123,456.789", Tab(NewFolder(), "Numbers/Decimal Separator="));
     }
 
     [Fact]

@@ -102,7 +102,8 @@ public class SIPlugin : PluginBase, IModTabHandler
         number.CurrencyPositivePattern = Settings.PositiveCurrencyPattern;
         number.CurrencyNegativePattern = Settings.NegativeCurrencyPattern;
         number.CurrencyGroupSeparator = Settings.CurrencyGroupSeparator;
-        number.NumberDecimalSeparator = Settings.NumberDecimalSeparator;
+        if (!string.IsNullOrEmpty(Settings.NumberDecimalSeparator))
+            number.NumberDecimalSeparator = Settings.NumberDecimalSeparator;
         number.NumberGroupSeparator = Settings.NumberGroupSeparator;
 
         return number;
