@@ -22,7 +22,7 @@ internal static class DrivingUIBrakePressure
             // => call int32 [UnityEngine.CoreModule]UnityEngine.Mathf::RoundToInt(float32)
             // => conv.r4
             .RemoveInstruction()
-            .InsertAndAdvance(new CodeInstruction(OpCodes.Ldc_R4, 0.068946496f))
+            .InsertAndAdvance(new CodeInstruction(OpCodes.Ldc_R4, Units.PSIToBar))
             .InsertAndAdvance(new CodeInstruction(OpCodes.Mul))
             .SearchBackwards(p => p.opcode == OpCodes.Ldstr)
             .ThrowIfInvalid("cannot find ldstr")
@@ -33,7 +33,7 @@ internal static class DrivingUIBrakePressure
             .MatchStartForward(CodeMatch.Calls(() => Mathf.RoundToInt(0)))
             .ThrowIfInvalid("cannot find RoundToInt 2")
             .RemoveInstruction()
-            .InsertAndAdvance(new CodeInstruction(OpCodes.Ldc_R4, 0.068946496f))
+            .InsertAndAdvance(new CodeInstruction(OpCodes.Ldc_R4, Units.PSIToBar))
             .InsertAndAdvance(new CodeInstruction(OpCodes.Mul))
             .SearchBackwards(p => p.opcode == OpCodes.Ldstr)
             .ThrowIfInvalid("cannot find ldstr")

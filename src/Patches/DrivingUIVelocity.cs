@@ -28,7 +28,7 @@ internal static class DrivingUIVelocity
     ) => new CodeMatcher(instructions, ilGenerator)
         .MatchStartForward(CodeMatch.Calls(AccessTools.PropertyGetter(typeof(Car), nameof(Car.VelocityMphAbs))))
         .Advance(1)
-        .InsertAndAdvance(new CodeInstruction(OpCodes.Ldc_R4, 1.60934f))
+        .InsertAndAdvance(new CodeInstruction(OpCodes.Ldc_R4, Units.MphToKph))
         .InsertAndAdvance(new CodeInstruction(OpCodes.Mul))
         .MatchStartForward(new CodeMatch(OpCodes.Ldstr))
         .SetOperandAndAdvance("<mspace=0.55em>{0}</mspace>\n<color=#5D5B55><size=20%>KM/H</size></color>")

@@ -21,7 +21,7 @@ internal static class EngineRosterPatches
             .MatchStartForward(CodeMatch.Calls(() => Mathf.RoundToInt(0)))
             .ThrowIfInvalid("could not find Mathf.RoundToInt")
             .Insert(new CodeInstruction(OpCodes.Mul))
-            .Insert(new CodeInstruction(OpCodes.Ldc_R4, 1.60934f))
+            .Insert(new CodeInstruction(OpCodes.Ldc_R4, Units.MphToKph))
             .SearchForward(static i => i.Is(OpCodes.Ldstr, "{0} mph"))
             .SetOperandAndAdvance("{0} km/h")
             .InstructionEnumeration();

@@ -47,7 +47,7 @@ internal static class EquipmentWindowPatches
             .Insert(new CodeInstruction(OpCodes.Ldc_R4, 0.004448221f))
             .InstructionEnumeration();
 
-    private static int ToTonsShort(int weight) => Mathf.RoundToInt(weight * 0.00045351475f);
+    private static int ToTonsShort(int weight) => Mathf.RoundToInt(weight * Units.LbToT);
 
     [HarmonyPatch(nameof(EquipmentWindow.BuildDetails), typeof(UIPanelBuilder), typeof(string), typeof(ObjectMetadata), typeof(Model.Definition.Data.CarDefinition))]
     [HarmonyTranspiler]

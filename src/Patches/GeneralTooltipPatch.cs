@@ -18,7 +18,7 @@ internal static class GeneralTooltipPatch
             // => ldc.r4 3.28084     <= target
             // => mul                <= target
             // => call instance string UI.LocomotiveControlsHoverArea::DistanceString(float32)
-            .MatchStartForward(new CodeMatch(OpCodes.Ldc_R4, 3.28084f))
+            .MatchStartForward(new CodeMatch(OpCodes.Ldc_R4, Units.MToFt))
             .ThrowIfInvalid("Cannot find magic constant")
             .Advance(1)
             .ThrowIfNotMatch("Cannot find magic multiplier", new CodeMatch(OpCodes.Mul))

@@ -17,7 +17,7 @@ internal static class HoverTonnagePatch
         {
             weight += car.Weight;
         }
-        __result = Mathf.CeilToInt(weight * 0.00045351475f);
+        __result = Mathf.CeilToInt(weight * Units.LbToT);
         return false;
     }
 }

@@ -26,7 +26,7 @@ internal static class OverhaulSettingsValueDisplayPatch
             //  => conv.r4                  <= TARGET
             .MatchStartForward(new CodeMatch(OpCodes.Conv_R4))
             .ThrowIfInvalid("could not find conv.r4")
-            .InsertAfterAndAdvance(new CodeInstruction(OpCodes.Ldc_R4, 1.60934f))
+            .InsertAfterAndAdvance(new CodeInstruction(OpCodes.Ldc_R4, Units.MiToKm))
             .InsertAfterAndAdvance(new CodeInstruction(OpCodes.Mul))
             .InstructionEnumeration();
 }

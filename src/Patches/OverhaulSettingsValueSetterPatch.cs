@@ -29,6 +29,6 @@ internal static class OverhaulSettingsValueSetterPatch
             .MatchStartForward(CodeMatch.Calls(() => Mathf.RoundToInt(0)))
             .ThrowIfInvalid("could not find Mathf.RoundToInt")
             .Insert(new CodeInstruction(OpCodes.Mul))
-            .Insert(new CodeInstruction(OpCodes.Ldc_R4, 0.621371f))
+            .Insert(new CodeInstruction(OpCodes.Ldc_R4, Units.KmToMi))
             .InstructionEnumeration();
 }
