@@ -27,11 +27,11 @@ public class SIPlugin : PluginBase, IModTabHandler
     {
         new Harmony(self.Id).PatchAll(this.GetType().Assembly);
     }
-    private static List<string> AdjustForCurrencyName(List<string> input, string currencyName)
+    private static List<string> AdjustForCurrencySymbol(List<string> input, string currencySymbol)
     {
         for (int i = 0; i < input.Count; i++)
         {
-            input[i] = input[i].Replace("$", currencyName);
+            input[i] = input[i].Replace("$", currencySymbol);
         }
 
         return input;
@@ -47,14 +47,14 @@ public class SIPlugin : PluginBase, IModTabHandler
                 builder.Rebuild();
             })).Tooltip("Symbol", "Sets the symbol of the currency. Note that some parts, like the daily report, will not be updated immediately (but only once they are re-generated).");
            builder.AddField("Positive Pattern", builder.AddDropdown(
-                  SIPlugin.AdjustForCurrencyName(new List<string>(4) { "$5", "5$", "$ 5", "5 $" }, Settings.CurrencySymbol), Settings.PositiveCurrencyPattern, (int i) =>
+                  SIPlugin.AdjustForCurrencySymbol(new List<string>(4) { "$5", "5$", "$ 5", "5 $" }, Settings.CurrencySymbol), Settings.PositiveCurrencyPattern, (int i) =>
                   {
                       Settings.PositiveCurrencyPattern = i;
                       builder.Rebuild();
                   })).Tooltip("Positive Currency Pattern", "Sets the way positive currency is displayed. Note that some parts, like the daily report, will not be updated immediately (but only once they are re-generated).");
 
            builder.AddField("Negative Pattern", builder.AddDropdown(
-               SIPlugin.AdjustForCurrencyName(new List<string>(17) { "($5)", "-$5", "$-5", "$5-", "(5$)", "-5$", "5-$", "5$-", "-5 $", "-$ 5", "5 $-", "$ 5-", "$ -5", "5- $", "($ 5)", "(5 $)", "$- 5" }, Settings.CurrencySymbol), Settings.NegativeCurrencyPattern, (int i) =>
+               SIPlugin.AdjustForCurrencySymbol(new List<string>(17) { "($5)", "-$5", "$-5", "$5-", "(5$)", "-5$", "5-$", "5$-", "-5 $", "-$ 5", "5 $-", "$ 5-", "$ -5", "5- $", "($ 5)", "(5 $)", "$- 5" }, Settings.CurrencySymbol), Settings.NegativeCurrencyPattern, (int i) =>
                {
                    Settings.NegativeCurrencyPattern = i;
                    builder.Rebuild();

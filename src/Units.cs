@@ -33,7 +33,7 @@ public static class Units
     public const float GalToL = 3.78541f;
 
     /// <summary>Pound-force to newtons.</summary>
-    public const float LbtToN = 4.448221f;
+    public const float LbfToN = 4.448221f;
     
     public static string FormatQuantity(LoadUnits units, float quantity, string spacer, string noun)
     {

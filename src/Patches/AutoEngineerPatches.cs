@@ -42,7 +42,7 @@ static class AEC__AwakePatches
 }
 
 [HarmonyPatch]
-static class AEC__SpeedToMphSlider
+static class AEC__SpeedMphToSlider
 {
     [HarmonyTargetMethods]
     static IEnumerable<MethodInfo> TargetMethods()

@@ -33,7 +33,7 @@ static class CarInspectorOverhaulTooltipPatch
         };
 
     [HarmonyTranspiler]
-    static System.Collections.Generic.IEnumerable<CodeInstruction> InspectorBrakeLine(System.Collections.Generic.IEnumerable<CodeInstruction> instructions, ILGenerator ilGenerator)
+    static System.Collections.Generic.IEnumerable<CodeInstruction> AddMileageField(System.Collections.Generic.IEnumerable<CodeInstruction> instructions, ILGenerator ilGenerator)
     {
         var matcher = new CodeMatcher(instructions, ilGenerator);
         matcher

@@ -16,7 +16,7 @@ internal static class EngineRosterPatches
     //     ... substring substitution: {0} mph -> {0} km/h
 
     [HarmonyTranspiler, UsedImplicitly]
-    private static IEnumerable<CodeInstruction> InspectorBrakeLine(IEnumerable<CodeInstruction> instructions, ILGenerator ilGenerator) =>
+    private static IEnumerable<CodeInstruction> Refresh(IEnumerable<CodeInstruction> instructions, ILGenerator ilGenerator) =>
         new CodeMatcher(instructions, ilGenerator)
             .MatchStartForward(CodeMatch.Calls(() => Mathf.RoundToInt(0)))
             .ThrowIfInvalid("could not find Mathf.RoundToInt")

@@ -47,7 +47,7 @@ internal static class EquipmentWindowPatches
             .Insert(new CodeInstruction(OpCodes.Ldc_R4, 0.004448221f))
             .InstructionEnumeration();
 
-    private static int ToTonsShort(int weight) => Mathf.RoundToInt(weight * Units.LbToT);
+    private static int ToTonnes(int weight) => Mathf.RoundToInt(weight * Units.LbToT);
 
     [HarmonyPatch(nameof(EquipmentWindow.BuildDetails), typeof(UIPanelBuilder), typeof(string), typeof(ObjectMetadata), typeof(Model.Definition.Data.CarDefinition))]
     [HarmonyTranspiler]
@@ -59,6 +59,6 @@ internal static class EquipmentWindowPatches
             .ThrowIfNotMatch("expected ldarg", CodeMatch.IsLdarg())
             .Advance(2)
             .ThrowIfNotMatch("expected box", new CodeMatch(static i => i.opcode == OpCodes.Box))
-            .Insert(CodeInstruction.Call(() => ToTonsShort(0)))
+            .Insert(CodeInstruction.Call(() => ToTonnes(0)))
             .InstructionEnumeration();
 }
